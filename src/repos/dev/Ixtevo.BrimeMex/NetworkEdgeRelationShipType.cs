@@ -5,6 +5,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex
         FinishToFinish = 0,
         FinishToStart = 1,
         StartToFinish = 2,
-        StartToStart = 3
+        StartToStart = 3,
+        AsSoonAsPossible = 4
     }
 }
