@@ -45,12 +45,7 @@ namespace Aspose.Diagram
 
     public class ColorValue
     {
-        public ColorValue(string color, MeasureConst unit)
-        {
-            Value = color;
-        }
-
-        internal string Value { get; }
+        public ColorValue(string color, MeasureConst unit) { }
     }
 
     /// <summary>Aspose's licence loader. No licence can be had here: it always refuses.</summary>

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace Aspose.Diagram
 {
@@ -23,7 +24,7 @@ namespace Aspose.Diagram
         /// <summary>Reads a Visio XML drawing, whatever format it is said to be: no binary reader stands in here.</summary>
         public Diagram(Stream stream, LoadFileFormat format)
         {
-            throw new NotImplementedException();
+            Vdx.Read(this, XDocument.Load(stream));
         }
 
         /// <summary>
@@ -66,7 +67,8 @@ namespace Aspose.Diagram
 
         public void Save(string fileName, SaveFileFormat format)
         {
-            throw new NotImplementedException();
+            if (format != SaveFileFormat.VDX) throw new NotSupportedException($"Saving as {format} is not done by this replacement.");
+            Vdx.Write(this).Save(fileName);
         }
 
         Master GetMaster(string name)
