@@ -62,6 +62,16 @@ namespace BrimeMex.Tests
         }
 
         [Fact]
+        public void DrawsThePlanAsPdf()
+        {
+            var plan = DrawnPlan(".pdf", false, out var file);
+
+            var pdf = File.ReadAllText(file);
+            Assert.StartsWith("%PDF-", pdf);
+            Assert.All(plan.Nodes, node => Assert.Contains($"({node.Name}) Tj", pdf));
+        }
+
+        [Fact]
         public void ColoursTheNameCellByTheStateIcon()
         {
             byte[] icon;

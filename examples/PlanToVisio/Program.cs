@@ -1,5 +1,5 @@
 // Example: builds a small plan, computes it, groups it into rows and draws it to the file
-// named on the command line (.vdx). This is what VisioDiagramService.ExportToVisio does behind
+// named on the command line (.vdx, or .pdf). This is what VisioDiagramService.ExportToVisio does behind
 // the Aspose licence, which is not shipped: ExportToVisio itself refuses without it.
 using System;
 using System.Linq;
@@ -13,7 +13,7 @@ namespace PlanToVisio
         {
             if (args.Length != 1)
             {
-                Console.Error.WriteLine("usage: PlanToVisio <file.vdx>");
+                Console.Error.WriteLine("usage: PlanToVisio <file.vdx | file.pdf>");
                 return 1;
             }
 

@@ -67,8 +67,8 @@ namespace Aspose.Diagram
 
         public void Save(string fileName, SaveFileFormat format)
         {
-            if (format != SaveFileFormat.VDX) throw new NotSupportedException($"Saving as {format} is not done by this replacement.");
-            Vdx.Write(this).Save(fileName);
+            if (format == SaveFileFormat.PDF) Pdf.Write(this, fileName);
+            else Vdx.Write(this).Save(fileName);
         }
 
         Master GetMaster(string name)
