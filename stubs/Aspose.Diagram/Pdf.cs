@@ -72,7 +72,7 @@ namespace Aspose.Diagram
             if (width <= 0 || height <= 0) return;
             double left = originX + shape["XForm/PinX"] - width / 2, bottom = originY + shape["XForm/PinY"] - height / 2;
             var box = Invariant($"{left * PointsPerInch:0.##} {bottom * PointsPerInch:0.##} {width * PointsPerInch:0.##} {height * PointsPerInch:0.##} re");
-            if (shape.Cells.TryGetValue("Fill/FillForegnd", out var fill) && fill.StartsWith("#") && fill.Length == 7)
+            if (shape.Cells.TryGetValue("Fill/FillForegnd", out var fill))
             {
                 var transparency = shape.Fill.FillForegndTrans.Value;
                 var rgb = Enumerable.Range(0, 3).Select(i => int.Parse(fill.Substring(1 + 2 * i, 2), NumberStyles.HexNumber) / 255.0 * (1 - transparency) + transparency);
