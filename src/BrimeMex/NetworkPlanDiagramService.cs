@@ -423,11 +423,11 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex
             Bitmap bitmap = GetImageFromBytes(imageBytes);
 
             Dictionary<Color, int> colorDict = new Dictionary<Color, int>();
-            for (int width = 0; width < bitmap.Width; width++)
+            for (int x = 0; x < bitmap.Width; x++)
             {
-                for (int height = 0; height < bitmap.Height; height++)
+                for (int y = 0; y < bitmap.Height; y++)
                 {
-                    Color pixelColor = bitmap.GetPixel(width, height);
+                    Color pixelColor = bitmap.GetPixel(x, y);
                     if (pixelColor.A != 0)
                     {
                         if (colorDict.ContainsKey(pixelColor))
