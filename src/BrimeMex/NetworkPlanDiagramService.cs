@@ -94,8 +94,8 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex
 
             if (_currentNetworkPlan.Cluster.Any())
             {
-                page.PageSheet.PageProps.PageHeight.Value = _currentNetworkPlan.Cluster.Count * 2 * SHAPE_HEIGHT + PAGE_BORDER_DISTANCE_Y + SHAPE_Y_SPACE_MULTIPLIER + 1;
-                page.PageSheet.PageProps.PageWidth.Value = _currentNetworkPlan.Cluster.FirstOrDefault().Count * 2 * SHAPE_WIDTH + 1;
+                page.PageSheet.PageProps.PageHeight.Value = _currentNetworkPlan.Cluster.Count * SHAPE_Y_SPACE_MULTIPLIER * SHAPE_HEIGHT + PAGE_BORDER_DISTANCE_Y + SHAPE_Y_SPACE_MULTIPLIER + 1;
+                page.PageSheet.PageProps.PageWidth.Value = _currentNetworkPlan.Cluster.FirstOrDefault().Count * SHAPE_X_SPACE_MULTIPLIER * SHAPE_WIDTH + 1;
                 page.PageSheet.PageProps.PageHeight.Value = Math.Max(page.PageSheet.PageProps.PageHeight.Value, PAGE_MIN_HEIGHT);
                 page.PageSheet.PageProps.PageWidth.Value = Math.Max(page.PageSheet.PageProps.PageWidth.Value, PAGE_MIN_WIDTH);
             }
@@ -250,7 +250,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex
                 {
                     pin.Pinx = row.IndexOf(networkNode) * SHAPE_X_SPACE_MULTIPLIER * SHAPE_WIDTH + PAGE_BORDER_DISTANCE_X;
                     pin.Piny = rootPage.PageSheet.PageProps.PageHeight.Value -
-                        (i * SHAPE_X_SPACE_MULTIPLIER * SHAPE_HEIGHT + PAGE_BORDER_DISTANCE_X);
+                        (i * SHAPE_Y_SPACE_MULTIPLIER * SHAPE_HEIGHT + PAGE_BORDER_DISTANCE_Y);
                 }
 
                 i++;
