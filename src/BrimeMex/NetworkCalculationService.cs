@@ -14,14 +14,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex
 
         public NetworkPlan CalculateNetworkPlan(NetworkPlan networkPlan, bool calculatePaths)
         {
-            var stopWatch = new Stopwatch();
-            stopWatch.Start();
-
             ResultNetworkPlan = networkPlan;
 
             CalculatePathsAndProcessData(calculatePaths);
-
-            stopWatch.Stop();
 
             return ResultNetworkPlan;
         }
@@ -270,7 +265,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex
                             checkIfLatestFinishIsUpdated = true;
 
                         var timeBetween = networkNode.EarliestFinish - startNode.EarliestFinish;
-                        int? newStartLatestFinish = networkNode.LatestFinish != null ? networkNode.LatestFinish.Value - timeBetween : (int?)null;
+                        int? newStartLatestFinish = networkNode.LatestFinish != null ? networkNode.LatestFinish.Value - timeBetween : null;
 
                         var newStartLatestStart = startNode.LatestFinish != null ? startNode.LatestFinish : newStartLatestFinish;
 
@@ -372,10 +367,10 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex
 
         private void CalculateCriticalEdges()
         {
-            foreach (NetworkNode networkNode in this.ResultNetworkPlan.Nodes)
+            foreach (NetworkNode networkNode in ResultNetworkPlan.Nodes)
                 networkNode.EarliestFinish = networkNode.EarliestStart + networkNode.Duration;
 
-            foreach (NetworkEdge edge in this.ResultNetworkPlan.Edges)
+            foreach (NetworkEdge edge in ResultNetworkPlan.Edges)
             {
                 if (edge.Target != null && edge.Source != null && (edge.Source.TotalBuffer <= 0 || edge.Target.TotalBuffer <= 0))
                 {

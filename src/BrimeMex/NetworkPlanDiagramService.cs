@@ -66,7 +66,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex
 
         private Diagram CreateDiagramWithMaster()
         {
-            Diagram diagram = new Diagram();
+            Diagram diagram;
 
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
             string projectNameWithNamespace = "Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex.Templates.";
@@ -410,8 +410,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrimeMex
         public string GetIconColorAsHex(byte[] icon)
         {
             Color dominantColor = GetDominantColor(icon);
-            var hex = $"#{dominantColor.R:X2}{dominantColor.G:X2}{dominantColor.B:X2}";
-            return hex;
+            return $"#{dominantColor.R:X2}{dominantColor.G:X2}{dominantColor.B:X2}";
         }
 
         public Color GetDominantColor(byte[] imageBytes)

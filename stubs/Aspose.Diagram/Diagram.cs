@@ -16,11 +16,6 @@ namespace Aspose.Diagram
         internal List<Master> Masters { get; } = new List<Master>();
         public List<Page> Pages { get; } = new List<Page>();
 
-        public Diagram()
-        {
-            Pages.Add(new Page());
-        }
-
         /// <summary>Reads a Visio XML drawing, whatever format it is said to be: no binary reader stands in here.</summary>
         public Diagram(Stream stream, LoadFileFormat format)
         {
