@@ -84,7 +84,7 @@ namespace Aspose.Diagram
     public class Page
     {
         public int ID { get; internal set; }
-        internal string Name { get; set; } = "Page-1";
+        internal string Name { get; set; }
         public PageSheet PageSheet { get; } = new PageSheet();
         public ShapeCollection Shapes { get; } = new ShapeCollection();
 
